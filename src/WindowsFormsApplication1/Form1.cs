@@ -348,7 +348,15 @@ namespace WindowsFormsApplication1
                         // this order.
                         listofsubdirs.Add(dir);
 
-                        listofsubdirs.AddRange(GetListOfFilesInDir(dir));
+                        try
+                        {
+                            listofsubdirs.AddRange(GetListOfFilesInDir(dir));
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                            // A directory that cannot be read is listed, but its contents are
+                            // skipped, so the rest of the tree is still scanned.
+                        }
                     }
                 }
                 if (listofsubdirs.Count > 0)

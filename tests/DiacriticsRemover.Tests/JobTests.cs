@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -144,10 +145,20 @@ namespace DiacriticsRemover.Tests
 
     public class WindowsFormsApplication1Tests
     {
+        [DllImport("libc")]
+        private static extern int chmod(string path, uint mode);
+
+        // Per thread: the listing below then reads as an ordinary user, even when the tests run as root.
+        [DllImport("libc")]
+        private static extern int setfsuid(int fsuid);
+
         [Fact]
         public void ScanListsNamesWithDiacriticsAndRenameButtonRenamesThem()
         {
             string dir = Gui.MakeFolder();
+            string unreadable = Path.Combine(dir, "zamčeno");
+            Directory.CreateDirectory(unreadable);
+            chmod(unreadable, 0);
             var form = new WindowsFormsApplication1.Form1();
             IntPtr handle = form.Handle;
             Type type = typeof(WindowsFormsApplication1.Form1);
@@ -157,7 +168,15 @@ namespace DiacriticsRemover.Tests
 
             // As the Load worker does it.
             var list = (List<string>)field("_listOfFilesAndDirectories");
-            list.AddRange((List<string>)call("GetListOfFilesInDir", new object[] { dir }));
+            int fsuid = setfsuid(65534);
+            try
+            {
+                list.AddRange((List<string>)call("GetListOfFilesInDir", new object[] { dir }));
+            }
+            finally
+            {
+                setfsuid(fsuid);
+            }
             list.Insert(0, dir);
             call("AddFilesToFileToRemoveDiacriticsListBox", null);
 
@@ -172,8 +191,9 @@ namespace DiacriticsRemover.Tests
 
             Assert.True(File.Exists(Path.Combine(dir, "slozka URAD", "telicko.txt")));
             Assert.True(File.Exists(Path.Combine(dir, "caj.txt")));
+            Assert.True(Directory.Exists(Path.Combine(dir, "zamceno")));
             Assert.Equal("plain", File.ReadAllText(Path.Combine(dir, "plain.txt")));
-            Assert.Equal(3, Directory.GetFileSystemEntries(dir).Length);
+            Assert.Equal(4, Directory.GetFileSystemEntries(dir).Length);
         }
     }
 }
