@@ -325,6 +325,9 @@ namespace Logic
                             {
                                 if (ApplicationLifetime.Status.AppIsClosing == true)
                                 {
+                                    // The paths not renamed yet count as errors, so the log does
+                                    // not report success.
+                                    renameErrorCount = renameErrorCount + ListOfOldPaths.Count - i;
                                     ApplicationLifetime.Status.AppCanBeClosed = true;
                                     return;
                                 }
