@@ -13,7 +13,7 @@ namespace ApplicationLifetime
         /// </summary>
         public static volatile bool AppIsClosing = false;
         /// <summary>
-        /// if ApplicationIsClosing and AppCanBeClosed == true applikation will close
+        /// if AppIsClosing and AppCanBeClosed == true applikation will close
         /// </summary>
         public static volatile bool AppCanBeClosed = false;
 
